@@ -52,8 +52,7 @@ namespace KSlReclaBD.Tests
         [Fact]
         public void ConectaYHaceLogin()
         {
-            recla.Set_Appserver("LOCAL", "KSlReclaWCF");
-            Assert.Equal(2, recla.ProgramLogin(new object[] { "ana" }, out dataOut, out txtError));
+            Conectar();
             Assert.Equal("ana", ((object[])dataOut)[0]);
             Assert.Equal(1, recla.ProgramLogin(new object[] { "" }, out dataOut, out txtError));
             Assert.Equal("Usuario no valido", txtError);

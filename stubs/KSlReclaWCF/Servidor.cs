@@ -90,17 +90,18 @@ namespace KSlReclaWCF
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             Sesion();
+            object[] filtros = Params ?? new object[0];
+            List<string> hallados;
             lock (almacen)
             {
-                if (!almacen.ContainsKey(ProviderName))
+                List<string> lista;
+                if (!almacen.TryGetValue(ProviderName, out lista))
                 {
                     throw new FaultException("Proveedor desconocido: " + ProviderName);
                 }
+                hallados = lista.Where(r => r.Contains(CommandText) && filtros.All(p => r.Contains(Convert.ToString(p))))
+                    .Take(Count < 0 ? int.MaxValue : Count).ToList();
             }
-            object[] filtros = Params ?? new object[0];
-            List<string> hallados = Registros(ProviderName, false, lista => lista
-                .Where(r => r.Contains(CommandText) && filtros.All(p => r.Contains(Convert.ToString(p))))
-                .Take(Count < 0 ? int.MaxValue : Count).ToList());
             RecsOut = hallados.Count;
             return string.Join("\n", hallados);
         }
