@@ -50,8 +50,8 @@ namespace KSlReclaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_grupo;
+        private string g_llave;
 
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver values and repeats the last
@@ -60,7 +60,7 @@ namespace KSlReclaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_grupo, g_llave);
             // A login result of 1 is treated as failure and its error text becomes the COM error.
             // Because ProgramLogin returns 0 on a communication or timeout failure, a second
             // failed connection still passes this check, and the retried call that follows is what
@@ -635,8 +635,8 @@ namespace KSlReclaBD
         {
             // Se asigna los valores de grupo y llave
 
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_grupo = valueA;
+            g_llave = valueB;
 
             // Replaces the channel without closing the old one, and every later call goes through
             // the new channel. Each reconnect goes through this method, so the stored group and
