@@ -532,9 +532,7 @@ namespace KSlReclaBD
             try
             {
                 object[] pDataINArr = (object[])pDataIN;
-                int rta;
-                rta = com.GenerarRMT(pDataINArr);
-                return rta;
+                return com.GenerarRMT(pDataINArr);
             }
             catch (FaultException err)
             {
